@@ -45,6 +45,7 @@ namespace ItemSystem
 	/// <summary>
 	/// Implemented by modules whose accepted or stocked item types are edited one type at a time;
 	/// both members take a runtime item Type rather than an item instance.
+	/// Lets a filter's item type list be edited one type at a time.
 	/// </summary>
 	[Eco.Shared.Serialization.Serialized]
 	internal interface ICustomFilter

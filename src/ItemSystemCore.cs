@@ -212,5 +212,10 @@ namespace ItemSystem
 		{
 			lastPollutionTime = milliseconds;
 		}
+		[ChatCommand("Runs the item system self-tests, which clear and build around the world origin")]
+		public static void ItemSystemTests(User user)
+		{
+			unitTests.runTests(user);
+		}
 	}
 }

@@ -69,7 +69,7 @@ namespace ItemSystem
                 systemCore = null;
 
         }
-        protected virtual void OnInventoryUpdate(StorageComponent storage)
+        protected virtual void OnInventoryUpdate(StorageComponent storage = null)
         {
             // Updates reach the core only while this module is linked and its object is operating.
             if (systemCore != null && parentWorldObject.Operating)

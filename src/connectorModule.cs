@@ -147,7 +147,7 @@ namespace ItemSystem
 			if (mustExactMatch)
 			{
 				// item must be extact match
-				return itemFilterPassable(item as Item/*why such a cast is necessary is beyond me*/.Type);
+				return itemFilterPassable((item as Item)/*why such a cast is necessary is beyond me*/.Type);
 			}
 
 			bool itemIsMatch = false;
