@@ -61,7 +61,7 @@ namespace Eco.Core.IoC
     /// <summary>The server's services by type; the stand-in serves its world object manager.</summary>
     public static class ServiceHolder<T> where T : class
     {
-        public static T Obj { get; set; } = WorldObjectManager.Instance as T;
+        public static T Obj { get; } = WorldObjectManager.Instance as T;
     }
 }
 

@@ -244,13 +244,8 @@ namespace Eco.Gameplay.Components
 
     public class StatusElement
     {
-        public bool Positive { get; private set; }
         public string Message { get; private set; }
-        public void SetStatusMessage(bool positive, string positiveMessage, string negativeMessage)
-        {
-            Positive = positive;
-            Message = positive ? positiveMessage : negativeMessage;
-        }
+        public void SetStatusMessage(bool positive, string positiveMessage, string negativeMessage) => Message = positive ? positiveMessage : negativeMessage;
     }
 
     public class StatusComponent : WorldObjectComponent

@@ -35,7 +35,7 @@ namespace Eco.Shared.Math
     public record struct Quaternion(float x, float y, float z, float w)
     {
         /// <summary>Turns v by this rotation (q v q*), rounded to whole blocks.</summary>
-        public Vector3i Rotate(Vector3i v)
+        internal Vector3i Rotate(Vector3i v)
         {
             float tx = 2 * (y * v.z - z * v.y), ty = 2 * (z * v.x - x * v.z), tz = 2 * (x * v.y - y * v.x);
             return new Vector3i((int)MathF.Round(v.x + w * tx + (y * tz - z * ty)), (int)MathF.Round(v.y + w * ty + (z * tx - x * tz)), (int)MathF.Round(v.z + w * tz + (x * ty - y * tx)));
@@ -48,7 +48,7 @@ namespace Eco.Shared.Math
     public record struct WorldArea(Vector2i Min, Vector2i Max)
     {
         public int Area => (Max.X - Min.X) * (Max.Y - Min.Y);
-        public bool Contains(Vector2i pos) => pos.X >= Min.X && pos.X < Max.X && pos.Y >= Min.Y && pos.Y < Max.Y;
+        internal bool Contains(Vector2i pos) => pos.X >= Min.X && pos.X < Max.X && pos.Y >= Min.Y && pos.Y < Max.Y;
     }
 }
 
@@ -144,12 +144,12 @@ namespace Eco.Shared.Networking
 
 namespace Eco.Shared.Services
 {
-    public enum MessageCategory { Chat, Error, Info }
+    public enum MessageCategory { Chat, Error }
 }
 
 namespace Eco.Shared.Items
 {
-    public enum AccessType { FullAccess, RestrictedAccess }
+    public enum AccessType { RestrictedAccess }
 
     public static class VoxelExtensions
     {

@@ -85,8 +85,8 @@ namespace Eco.Simulation.Settings
 
     public class ClimateSettings
     {
-        public float PollutionMultiplier { get; set; } = 2f;
-        public float PollutionPerTailingPerTick { get; set; } = 0.05f;
+        public float PollutionMultiplier { get; } = 2f;
+        public float PollutionPerTailingPerTick { get; } = 0.05f;
     }
 }
 

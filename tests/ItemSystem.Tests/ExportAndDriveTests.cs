@@ -89,6 +89,24 @@ namespace ItemSystem.Tests
         }
 
         [Fact]
+        public void DriveStoredThroughAnAccessorComesBackAsItself()
+        {
+            var network = Network();
+            var view = Spawn("ItemAccessorObject", 2, 2, 0).GetComponent<ItemSysStorageAccessComponent>().Inventory;
+            var drive = new ItemStorageDriveItem();
+            drive.getStorage().Inventory.AddItems(typeof(IronBarItem), 5);
+            Backpack.AddItem(drive);
+            Tick();
+
+            Drag(Backpack.Stacks.First(), view.Stacks.Last());
+            Assert.Same(drive, network.NonEmptyStacks.Single().Item);
+            Drag(view.Stacks.First(stack => stack.Item == drive), Backpack.Stacks.Last());
+            Assert.Same(drive, Backpack.NonEmptyStacks.Single().Item);
+            Assert.True(network.IsEmpty);
+            Assert.Equal(5, drive.getStorage().Inventory.TotalNumberOfItems(typeof(IronBarItem)));
+        }
+
+        [Fact]
         public void FullDrivesCannotBeTrashedNorDrivesDumpedInBulk()
         {
             var drive = new ItemStorageDriveItem();

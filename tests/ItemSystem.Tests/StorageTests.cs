@@ -61,7 +61,7 @@ namespace ItemSystem.Tests
             Backpack.AddItems(typeof(IronBarItem), 100);
             Tick();
 
-            Drag(Backpack.Stacks.First(), View.Stacks.Last());
+            Inventory.MoveItems(User.Player, Backpack.Stacks.First(), View, -1);
             Assert.Equal(80, stockpile.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(20, fuller.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(10, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
