@@ -15,8 +15,6 @@ namespace ItemSystem.Tests
     /// <summary>J10-J12: crafting from the network, picking up system objects, drive pollution.</summary>
     public class CraftPickupPollutionTests : World
     {
-        static Inventory StorageOf(WorldObject obj) => obj.GetComponent<StorageComponent>().Inventory;
-
         /// <summary>A core, an accessor and connectors with a chest each on one conduit.</summary>
         (WorldObject accessor, Inventory first, Inventory second) Network()
         {

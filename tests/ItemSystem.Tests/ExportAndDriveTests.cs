@@ -10,10 +10,6 @@ namespace ItemSystem.Tests
     /// <summary>J8 and J9: the exporter stocks what is linked to it; drives hold items in drive containers.</summary>
     public class ExportAndDriveTests : World
     {
-        Inventory Backpack => User.Inventory.ToolbarBackpack;
-        static Inventory StorageOf(WorldObject obj) => obj.GetComponent<StorageComponent>().Inventory;
-        void Drag(ItemStack from, ItemStack to) => Inventory.MoveSomeItems(User.Player, from, to, -1);
-
         /// <summary>A core on a conduit with a connector whose chest holds what the network has.</summary>
         Inventory Network()
         {

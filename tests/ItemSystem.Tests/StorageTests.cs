@@ -25,14 +25,12 @@ namespace ItemSystem.Tests
         (WorldObject connector, Inventory storage) Connected(int x, string storage = "StorageChestObject")
         {
             var connector = Spawn("ItemConnectorObject", x, 2, 0);
-            return (connector, Spawn(storage, x, 1, 3).GetComponent<StorageComponent>().Inventory);
+            return (connector, StorageOf(Spawn(storage, x, 1, 3)));
         }
 
         Inventory View => accessor.GetComponent<ItemSysStorageAccessComponent>().Inventory;
-        Inventory Backpack => User.Inventory.ToolbarBackpack;
         static (Type, int)[] Slots(Inventory inventory) => inventory.Stacks.Select(stack => (stack.Item?.Type, stack.Quantity)).ToArray();
         ItemStack Shown<T>() => View.Stacks.First(stack => stack.Item is T);
-        void Drag(ItemStack from, ItemStack to) => Inventory.MoveSomeItems(User.Player, from, to, -1);
 
         [Fact]
         public void AccessorListsEachItemOnceLargestFirstAndFollowsTheStorage()

@@ -6,6 +6,7 @@ using Eco.Core.IoC;
 using Eco.Core.Utils;
 using Eco.Gameplay;
 using Eco.Gameplay.Components;
+using Eco.Gameplay.Items;
 using Eco.Gameplay.Objects;
 using Eco.Gameplay.Players;
 using Eco.Shared.Math;
@@ -52,5 +53,10 @@ namespace ItemSystem.Tests
         }
 
         protected static string Status(WorldObject obj) => obj.GetComponent<StatusComponent>().Elements.First().Message;
+        protected static Inventory StorageOf(WorldObject obj) => obj.GetComponent<StorageComponent>().Inventory;
+        protected Inventory Backpack => User.Inventory.ToolbarBackpack;
+
+        /// <summary>The player drags a whole stack onto a slot.</summary>
+        protected void Drag(ItemStack from, ItemStack to) => Inventory.MoveSomeItems(User.Player, from, to, -1);
     }
 }
