@@ -359,7 +359,7 @@ namespace Eco.Gameplay.Items
             }
             var item = Item.Get(itemType);
             // Each unique item is an instance of its own.
-            int placed = item.IsUnique ? Enumerable.Range(0, delta).Sum(_ => Place((Item)Activator.CreateInstance(itemType), 1, inventory)) : Place(item, delta, inventory);
+            int placed = item.IsUnique ? Enumerable.Range(0, delta).Sum(_ => Place((Item)Activator.CreateInstance(itemType, true), 1, inventory)) : Place(item, delta, inventory);
             if (placed < delta) Fail("Not enough space!");
         }
 

@@ -341,6 +341,8 @@ namespace Eco.Gameplay.Components
             foreach (var storage in linked) OnLinked.Invoke(storage);
         }
 
+        public override void Destroy() { lock (links) links.Clear(); }
+
         public void SetObjectEnabled(User user, StorageComponent storage, bool enabled)
         {
             lock (links)

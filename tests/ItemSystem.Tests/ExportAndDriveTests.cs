@@ -20,7 +20,7 @@ namespace ItemSystem.Tests
         }
 
         [Fact]
-        public void ExporterTopsItsLinkedStorageUpFromTheNetworkOnlyAsFarAsTheNetworkHas()
+        public void ExporterTopsItsLinkedStorageUpOnceASecondOnlyAsFarAsTheNetworkHas()
         {
             var network = Network();
             network.AddItems(typeof(IronBarItem), 50);
@@ -34,9 +34,18 @@ namespace ItemSystem.Tests
             Assert.Equal(10, stocked.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(44, network.TotalNumberOfItems(typeof(IronBarItem)));
 
+            bool[] toppedUp = new bool[2];
+            for (int tick = 0; tick < 2; tick++)
+            {
+                stocked.RemoveItems(typeof(IronBarItem), 1);
+                Tick(1);
+                toppedUp[tick] = stocked.TotalNumberOfItems(typeof(IronBarItem)) == 10;
+            }
+            Assert.Single(toppedUp, true);
+
             exporter.GetComponent<ItemExporterComponent>().QuantityPerItem = 100;
             Tick();
-            Assert.Equal(54, stocked.TotalNumberOfItems(typeof(IronBarItem)));
+            Assert.Equal(52, stocked.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(0, network.TotalNumberOfItems(typeof(IronBarItem)));
         }
 

@@ -51,22 +51,23 @@ namespace ItemSystem.Tests
         public void StoringFillsTheHighestPriorityStorageThenTheNextAndThePlayerKeepsTheRest()
         {
             Network();
-            var (first, stockpile) = Connected(8, "TinyStockpileObject");
-            var (_, fuller) = Connected(14, "TinyStockpileObject");
-            first.GetComponent<ItemConnectorComponent>().Priority = 1;
-            fuller.AddItems(typeof(BoardItem), 60);
-            fuller.AddItems(typeof(IronBarItem), 10);
-            Backpack.AddItems(typeof(IronBarItem), 100);
+            var (_, other) = Connected(8, "TinyStockpileObject");
+            var (preferred, stockpile) = Connected(14, "TinyStockpileObject");
+            preferred.GetComponent<ItemConnectorComponent>().Priority = 1;
+            Backpack.AddItems(typeof(IronBarItem), 200);
             Tick();
 
             Inventory.MoveItems(User.Player, Backpack.Stacks.First(), View, -1);
             Assert.Equal(80, stockpile.TotalNumberOfItems(typeof(IronBarItem)));
-            Assert.Equal(20, fuller.TotalNumberOfItems(typeof(IronBarItem)));
-            Assert.Equal(10, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
+            Assert.Equal(20, other.TotalNumberOfItems(typeof(IronBarItem)));
+
+            Inventory.MoveItems(User.Player, Backpack.Stacks.ElementAt(1), View, -1);
+            Assert.Equal(80, other.TotalNumberOfItems(typeof(IronBarItem)));
+            Assert.Equal(40, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
         }
 
         [Fact]
-        public void TakingMovesAtMostOneStackOntoAnEmptySlotOnly()
+        public void TakingMovesAtMostOneStackLimitedByTheRoomThereOntoAnEmptySlotOnly()
         {
             Network();
             var (_, chest) = Connected(8);
@@ -82,6 +83,11 @@ namespace ItemSystem.Tests
             Assert.Equal(100, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(150, chest.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(150, Shown<IronBarItem>().Quantity);
+
+            var stockpile = StorageOf(Spawn("TinyStockpileObject", 30, 1, 0));
+            Drag(Shown<IronBarItem>(), stockpile.Stacks.First());
+            Assert.Equal(80, stockpile.TotalNumberOfItems(typeof(IronBarItem)));
+            Assert.Equal(70, chest.TotalNumberOfItems(typeof(IronBarItem)));
         }
 
         [Fact]
@@ -145,8 +151,8 @@ namespace ItemSystem.Tests
         public void BlacklistKeepsTypesOutWhitelistLetsOnlyThemInAndPriorityOrders()
         {
             Network();
-            var (first, preferred) = Connected(8);
-            var (_, other) = Connected(14);
+            var (_, other) = Connected(8);
+            var (first, preferred) = Connected(14);
             var settings = first.GetComponent<ItemConnectorComponent>();
             settings.Priority = 1;
             Backpack.AddItems(typeof(IronBarItem), 40);
