@@ -1,4 +1,6 @@
 using System.Linq;
+using Eco.Core.IoC;
+using Eco.Gameplay.Objects;
 using HarmonyLib;
 using Xunit;
 
@@ -7,18 +9,19 @@ namespace ItemSystem.Tests
     public class PluginTests : World
     {
         [Fact]
-        public void StartAppliesEveryPatchAndTheStatusCountsCores()
+        public void StartAppliesEveryPatchAndTheStatusCountsTheCoresPlaced()
         {
             Assert.Equal(15, Harmony.GetAllPatchedMethods().Count());
-            int cores = ItemSystemCoreCount();
             Assert.Matches(@"^Item system cores: \d+ last pollution compute: (Never|took \d+ms)$", Plugin.GetStatus());
+            Assert.Equal(CoresInTheWorld(), CoresInTheStatus());
 
             var core = Spawn("ItemCoreTier1Object", 0, 1, 0);
-            Assert.Equal(cores + 1, ItemSystemCoreCount());
+            Assert.Equal(CoresInTheWorld(), CoresInTheStatus());
             core.Destroy();
-            Assert.Equal(cores, ItemSystemCoreCount());
+            Assert.Equal(CoresInTheWorld(), CoresInTheStatus());
         }
 
-        static int ItemSystemCoreCount() => int.Parse(Plugin.GetStatus().Split(' ')[3]);
+        static int CoresInTheStatus() => int.Parse(Plugin.GetStatus().Split(' ')[3]);
+        static int CoresInTheWorld() => ServiceHolder<IWorldObjectManager>.Obj.All.Count(obj => obj.GetType().Name.StartsWith("ItemCoreTier"));
     }
 }
