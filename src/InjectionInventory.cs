@@ -212,6 +212,7 @@ namespace ItemSystem {
                 BSONObject returnObj = BSONObject.New;
                 returnObj["sourceType"] = sourceStack.Item != null ? sourceStack.Item.TypeID : -1;
                 returnObj["sourceQuantity"] = sourceStack.Quantity;
+                __result = returnObj;
                 return false;
             } else if (sourceStack.Parent is ItemSysInventory) {
                 //Pull from the Item System to the inventory

@@ -49,7 +49,7 @@ namespace ItemSystem.Tests
             foreach (var family in typeof(ItemSystemCore).Assembly.GetTypes().Where(type => type.IsSubclassOf(typeof(RecipeFamily))))
                 Activator.CreateInstance(family);
 
-            Assert.Equal(new[] { typeof(ItemPipeItem), typeof(ItemCoreTier1Item), typeof(ItemAccessorItem), typeof(ItemConnectorItem) }.OrderBy(type => type.Name), Offers(typeof(AnvilObject)));
+            Assert.Equal(new[] { typeof(ItemPipeItem), typeof(ItemCoreTier1Item), typeof(ItemAccessorItem), typeof(ItemConnectorItem), typeof(ItemExporterItem) }.OrderBy(type => type.Name), Offers(typeof(AnvilObject)));
             Assert.Equal(new[] { typeof(ItemCoreTier2Item), typeof(ItemPipeItem) }, Offers(typeof(AssemblyLineObject)));
             Assert.Equal(new[] { typeof(ItemCoreTier3Item) }, Offers(typeof(RoboticAssemblyLineObject)));
             Assert.Equal(new[] { typeof(ItemPowerProviderItem) }, Offers(typeof(ElectricMachinistTableObject)));
@@ -59,6 +59,7 @@ namespace ItemSystem.Tests
             Assert.Equal(new[] { (typeof(CopperPipeItem), 3f), (typeof(IronBarItem), 6f) }, Ingredients(typeof(AnvilObject), typeof(ItemPipeItem)));
             Assert.Equal(new[] { (typeof(CopperPipeItem), 2f), (typeof(IronBarItem), 4f) }, Ingredients(typeof(AssemblyLineObject), typeof(ItemPipeItem)));
             Assert.Equal(new[] { (typeof(IronBarItem), 10f), (typeof(ItemPipeItem), 5f), (typeof(BoardItem), 40f) }, Ingredients(typeof(AnvilObject), typeof(ItemCoreTier1Item)));
+            Assert.Equal(new[] { (typeof(IronBarItem), 5f), (typeof(ItemPipeItem), 5f), (typeof(IronGearItem), 5f) }, Ingredients(typeof(AnvilObject), typeof(ItemExporterItem)));
             var skill = typeof(ItemCoreTier1Recipe).GetCustomAttribute<RequiresSkillAttribute>();
             Assert.Equal((typeof(ItemSysSkill), 1), (skill.SkillType, skill.Level));
         }

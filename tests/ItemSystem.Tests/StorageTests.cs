@@ -61,9 +61,10 @@ namespace ItemSystem.Tests
             Assert.Equal(80, stockpile.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(20, other.TotalNumberOfItems(typeof(IronBarItem)));
 
-            Inventory.MoveItems(User.Player, Backpack.Stacks.ElementAt(1), View, -1);
+            var reply = Inventory.MoveItems(User.Player, Backpack.Stacks.ElementAt(1), View, -1);
             Assert.Equal(80, other.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(40, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
+            Assert.Equal(40, (int)reply["sourceQuantity"]);
         }
 
         [Fact]
