@@ -349,6 +349,7 @@ namespace ItemSystem {
                 if (!(targetStack.Empty())) {
                     Result result = new Result(new LocString("Not enough space!"), false);
                     player.User.MsgLocStr(result.Message);
+                    __result = PackMoveResult(sourceStack, targetStack);
                     return false;
                 }
 

@@ -92,7 +92,7 @@ namespace ItemSystem
             expandInventory(inventory, ref List, itemType);
             // A single plain inventory is left as it was; a collection or access inventory, or any
             // expansion to zero or several inventories, is rebuilt as a new collection.
-            if (List.Count != 1 || List.First() is InventoryCollection || List.First() is ItemSysInventory) 
+            if (List.Count != 1 || inventory is InventoryCollection || inventory is ItemSysInventory) 
             {
                 inventory = new InventoryCollection(List);
             }
@@ -198,12 +198,11 @@ namespace ItemSystem
                     break;
                 case ItemSysInventory accessInv:
                     var module = accessInv.ParentWorldObject.GetComponent<ItemSystemComponent>().curModule;
-                    if (! (module is IAccessConnection)) 
+                    if (! (module is IAccessConnection)) {
                         PrintDebugLine("Inventory access without accessConnection");
-                    
+                        break;
+                    }
 
-                    // This cast throws if the module is not an IAccessConnection; the check above
-                    // only logs.
                     foreach (var unit in ((IAccessConnection)module).GetSortedConnectedStorage(stackable))
                     {
                         num2 = removeStacksForItem(unit.Inventory, num2, stackable, user, changedStacks, result);

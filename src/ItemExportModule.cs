@@ -53,6 +53,7 @@ namespace ItemSystem
 	class ItemExportModule : ItemSystemModule, ICustomFilter
 	{
 		private double nextTickTime;
+		[Eco.Shared.Serialization.Serialized]
 		private double tickRate;
 		[Eco.Shared.Serialization.Serialized]
 		private int _numberToStock = 0;
@@ -167,7 +168,10 @@ namespace ItemSystem
 			nextTickTime = newTime + tickRate;
 			if (systemCore == null || parentWorldObject.Operating == false) { return; }
 			InventoryCollection targetInv = parentWorldObject.GetComponent<LinkComponent>().GetSortedLinkedInventories(parentWorldObject.Owners);
-			foreach (var curFilter in filter) {
+			// The entries are copied under the lock, so filter edits during the export are safe.
+			Dictionary<Type, int> curFilters;
+			lock (filterLock) { curFilters = new Dictionary<Type, int>(filter); }
+			foreach (var curFilter in curFilters) {
 				Type targetType = curFilter.Key;
 				Item targetItemType = Item.Get(targetType);
 				int curAmount = targetInv.TotalNumberOfItems(targetType);

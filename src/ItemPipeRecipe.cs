@@ -68,10 +68,8 @@ namespace ItemSystem
 
             this.ExperienceOnCraft = 1;
             this.LaborInCalories = CreateLaborInCaloriesValue(100, typeof(ItemSysSkill));
-            // Craft time and Initialize both use typeof(ItemPipeRecipe) as the key, not
-            // ItemPipeRecipe2.
-            this.CraftMinutes = CreateCraftTimeValue(typeof(ItemPipeRecipe), 1, typeof(ItemSysSkill));
-            this.Initialize(Localizer.DoStr("Item System Conduit"), typeof(ItemPipeRecipe));
+            this.CraftMinutes = CreateCraftTimeValue(typeof(ItemPipeRecipe2), 1, typeof(ItemSysSkill));
+            this.Initialize(Localizer.DoStr("Item System Conduit"), typeof(ItemPipeRecipe2));
 
             // Registered at the assembly line, while the level 1 variant is at the anvil, so both
             // recipes stay available.

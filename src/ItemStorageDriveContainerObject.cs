@@ -58,6 +58,7 @@ namespace ItemSystem
             itemStorageContainerComponent.Initialize(10);
             itemStorageContainerComponent.OnDriveChanged.Add(OnDriveChanged);
             this.GetComponent<ItemSysFilterComponent>().Initialize(1);
+            OnOperatingChange.Add(OnOperatingChangeAnimation);
             // The module receives this object, and the Priority and FilterIsWhitelist properties
             // later cast curModule back to it.
             this.GetComponent<ItemSystemComponent>().Initialize(new storageItemConnectorModule(this));

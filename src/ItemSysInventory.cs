@@ -73,9 +73,8 @@ namespace ItemSystem
 
             for (int x = 0; x < numStacks; x++)
             {
-                // Stacks are taken from the front of the list, so the leading stacks and whatever
-                // they hold leave first.
-                stacks.RemoveAt(0);
+                // Stacks are taken from the bottom of the list, where AddInventory puts them.
+                stacks.RemoveAt(stacks.Count - 1);
 
             }
             Initialize();

@@ -85,14 +85,14 @@ namespace ItemSystem
 			// Must be registered before anything touches ModUtils types, or loading fails before
 			// setupModUtils runs.
 			AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => {
-				// Assembly names look like "Name, Version=..."; only the simple name before the
-				// first comma is compared.
-				string assemblyToResolve = args.Name.Substring(0, args.Name.IndexOf(","));
+				// Assembly names look like "Name, Version=..." or just "Name"; only the simple name
+				// before any comma is compared.
+				string assemblyToResolve = args.Name.Split(',')[0];
 				if (assemblyToResolve == "ModUtils") {
 					Assembly alreadyLoaded = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), curElement => curElement.GetName().Name == assemblyToResolve);
 					// Reuses an already loaded copy so two instances of ModUtils never coexist.
 					if (alreadyLoaded != null) {return alreadyLoaded;}
-					var modutilsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ItemSystem.embedded.ModUtils.dll");
+					using var modutilsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ItemSystem.embedded.ModUtils.dll");
 					// A single Read call is assumed to fill the whole buffer.
 					byte[] buffer = new Byte[modutilsStream.Length]; modutilsStream.Read(buffer, 0, buffer.Length);
 					return Assembly.Load(buffer);

@@ -243,7 +243,8 @@ namespace ItemSystem
                 string proceed = "Y";
                 try
                 {
-                    proceed = Reader.ReadLine(60000);
+                    // At the end of the console's input the read gives null: auto Y, as on a timeout.
+                    proceed = Reader.ReadLine(60000) ?? "Y";
                 }
                 catch (TimeoutException)
                 {

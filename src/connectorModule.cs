@@ -151,14 +151,17 @@ namespace ItemSystem
 			}
 
 			bool itemIsMatch = false;
-			foreach (Type curType in filter)
+			lock (filterLock)
 			{
-				// neather is whitelist nor blacklist
-				if (item.Encompasses(curType))
+				foreach (Type curType in filter)
 				{
-					// the filter hit
-					itemIsMatch = true;
-					break;
+					// neather is whitelist nor blacklist
+					if (item.Encompasses(curType))
+					{
+						// the filter hit
+						itemIsMatch = true;
+						break;
+					}
 				}
 			}
 

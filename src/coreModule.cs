@@ -238,6 +238,10 @@ namespace ItemSystem
 					{
 						_itemsInSystem[items.Item] += neededQuantity - quantityLeft;
 					}
+					else
+					{
+						_itemsInSystem[items.Item] = neededQuantity - quantityLeft;
+					}
 
 				}
 				else
@@ -482,17 +486,20 @@ namespace ItemSystem
 
 
 		/// <summary>
-		/// Reads the cache without the lock and returns 0 for items the network does not hold.
+		/// Reads the cache under the lock and returns 0 for items the network does not hold.
 		/// </summary>
 		public override int numberAvailableInSystems(Item item)
 		{
-			if (_itemsInSystem.ContainsKey(item))
+			lock (systemAccessLock)
 			{
-				return _itemsInSystem[item];
-			}
-			else
-			{
-				return 0;
+				if (_itemsInSystem.ContainsKey(item))
+				{
+					return _itemsInSystem[item];
+				}
+				else
+				{
+					return 0;
+				}
 			}
 		}
 
@@ -591,10 +598,11 @@ namespace ItemSystem
 			}
 			catch (Exception e)
 			{
-				// The monitor is released on failure so that later updates are not skipped
-				// forever. The updating flag is not reset on this path.
+				// The monitor is released and the updating flag reset on failure so that later
+				// updates are not skipped forever.
 				if (valueTaken)
 				{
+					lock (systemAccessLock) { updating = false; }
 					System.Threading.Monitor.Exit(connectedModules);
 				}
 				string reportString = "";
@@ -630,6 +638,7 @@ namespace ItemSystem
 			{
 				if (valueTaken)
 				{
+					lock (systemAccessLock) { updating = false; }
 					System.Threading.Monitor.Exit(_connectedStorage);
 				}
 				string reportString = "";
@@ -663,6 +672,7 @@ namespace ItemSystem
 			{
 				if (valueTaken)
 				{
+					lock (systemAccessLock) { updating = false; }
 					System.Threading.Monitor.Exit(_itemsInSystem);
 				}
 				string reportString = "";

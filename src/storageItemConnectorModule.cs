@@ -86,12 +86,15 @@ namespace ItemSystem
 				return itemFilterPassable((item as Item).Type);
 			}
 			bool filterContains = false;
-			foreach (var curType in filter)
+			lock (filterLock)
 			{
-				if (item.Encompasses(curType) == true)
+				foreach (var curType in filter)
 				{
-					filterContains = true;
-					break;
+					if (item.Encompasses(curType) == true)
+					{
+						filterContains = true;
+						break;
+					}
 				}
 			}
 			if (isWhitelist) { return filterContains; }

@@ -57,10 +57,10 @@ namespace utils
                         
                         
                         var maxAdded = 0;
-                        // A stack already past the per-stack limit is still counted as room for a
-                        // full limit, so this branch never adds a negative amount.
+                        // A stack already past the per-stack limit has no room, so this branch
+                        // never adds a negative amount.
                         if (stack.Quantity > resultEndQuantity) {
-                            maxAdded = resultEndQuantity;
+                            maxAdded = 0;
                         } else {
                             maxAdded = resultEndQuantity - stack.Quantity;
                             
@@ -138,7 +138,7 @@ namespace utils
             else
             {
                 // A malformed config file throws from here and leaves the name unregistered.
-                var sr = File.OpenText(configPath);
+                using var sr = File.OpenText(configPath);
                 JsonTextReader reader = new JsonTextReader(sr);
                 var jtoken = JToken.ReadFrom(reader);
                 modConfigs.Add(fileName,  jtoken);

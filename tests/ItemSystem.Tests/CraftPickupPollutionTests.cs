@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using Eco.Core.IoC;
 using Eco.Gameplay.Components;
 using Eco.Gameplay.Interactions;
 using Eco.Gameplay.Items;
@@ -51,6 +52,14 @@ namespace ItemSystem.Tests
             Assert.True(craft.TryApply().Success);
             Assert.Equal(10, first.TotalNumberOfItems(typeof(IronBarItem)) + second.TotalNumberOfItems(typeof(IronBarItem)));
             Assert.Equal(2, first.TotalNumberOfItems(typeof(IronGearItem)) + second.TotalNumberOfItems(typeof(IronGearItem)));
+
+            // With one storage left on the network, products still go into it.
+            ServiceHolder<IWorldObjectManager>.Obj.All.Single(obj => obj.Position == Origin + new Vector3i(14, 2, 0)).Destroy();
+            Tick();
+            var intoOne = new InventoryChangeSet(table.GetComponent<LinkComponent>().GetSortedLinkedInventories(User), User);
+            intoOne.AddItems(typeof(IronGearItem), 3);
+            Assert.True(intoOne.TryApply().Success);
+            Assert.Equal(5, first.TotalNumberOfItems(typeof(IronGearItem)) + second.TotalNumberOfItems(typeof(IronGearItem)));
         }
 
         [Fact]

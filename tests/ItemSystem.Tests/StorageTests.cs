@@ -144,6 +144,10 @@ namespace ItemSystem.Tests
             Assert.Equal(new[] { (typeof(IronBarItem), 1), ((Type)null, 0) }, Slots(filter));
             Assert.Equal(10, Backpack.TotalNumberOfItems(typeof(IronBarItem)));
 
+            var take = new InventoryChangeSet(filter, User);
+            take.RemoveItems(typeof(IronBarItem), 1);
+            Assert.False(take.TryApply().Success);
+
             Drag(filter.Stacks.First(), new TrashInventory().Stacks.First());
             Assert.Equal(new[] { ((Type)null, 0) }, Slots(filter));
         }
