@@ -217,8 +217,8 @@ namespace ItemSystem {
             } else if (sourceStack.Parent is ItemSysInventory) {
                 //Pull from the Item System to the inventory
                 ModUtils.debug.PrintDebugLine("Pull request");
-                ItemSystemComponent sourceBench = (ItemSystemComponent)((ItemSysInventory)sourceStack.Parent).ParentWorldObject.GetComponent(typeof(ItemSystemComponent));
-                ItemSystemModule parentModule = sourceBench.curModule;
+                ItemSystemComponent sourceObjectCom = (ItemSystemComponent)((ItemSysInventory)sourceStack.Parent).ParentWorldObject.GetComponent(typeof(ItemSystemComponent));
+                ItemSystemModule parentModule = sourceObjectCom.curModule;
                 if (!(parentModule is IAccessConnection)) {
                     ModUtils.debug.PrintDebugLine("Inventory access without accessConnection");
                 }
@@ -255,8 +255,8 @@ namespace ItemSystem {
                     actualStorable = quantity;
                 }
                 //grab items based on the actual storable.
-                Item retPair = null;
-                int itemsRemoved = ((IAccessConnection)parentModule).RemoveItems(sourceStack, out retPair, actualStorable);
+                Item uniqueItem = null;
+                int itemsRemoved = ((IAccessConnection)parentModule).RemoveItems(sourceStack, out uniqueItem, actualStorable);
                 // The move still goes ahead with the amount actually removed. The difference is
                 // only logged.
                 if (itemsRemoved != actualStorable) {
@@ -264,10 +264,10 @@ namespace ItemSystem {
                 }
                 // When RemoveItems hands back an item object, that object is added so the item
                 // itself moves. Otherwise new items of the same type are created by count.
-                if (retPair == null) {
+                if (uniqueItem == null) {
                     target.AddItems(sourceStack.Item.Type, itemsRemoved);
                 } else {
-                    target.AddItem(retPair);
+                    target.AddItem(uniqueItem);
                 }
                 return false;
             }
@@ -380,22 +380,22 @@ namespace ItemSystem {
                     actualStorable = quantity;
                 }
                 //grab items based on the actual storable.
-                Item retPair = null;
-                int itemsRemoved = ((IAccessConnection)sourceModule).RemoveItems(sourceStack, out retPair, actualStorable);
+                Item uniqueItem = null;
+                int itemsRemoved = ((IAccessConnection)sourceModule).RemoveItems(sourceStack, out uniqueItem, actualStorable);
                 if (itemsRemoved != actualStorable) {
                     Log.WriteWarningLine(Localizer.DoStr("Consistency Error: requested value could not be removed from Inventory (MSII)! (Report if this happens too frequently) MoveDelta: " + (actualStorable - itemsRemoved).ToString()));
                 }
-                if (retPair == null) {
+                if (uniqueItem == null) {
                     targetStack.Parent.AddItems(sourceStack.Item.Type, itemsRemoved);
                 } else {
-                    targetStack.Parent.AddItem(retPair);
+                    targetStack.Parent.AddItem(uniqueItem);
                 }
                 __result = PackMoveResult(sourceStack, targetStack);
                 return false;
             } else if (targetStack.Parent is ItemSysInventory) {
                 //INV -> IS
-                ItemSystemComponent targetBench = (ItemSystemComponent)((ItemSysInventory)targetStack.Parent).ParentWorldObject.GetComponent(typeof(ItemSystemComponent));
-                ItemSystemModule targetModule = targetBench.curModule;
+                ItemSystemComponent targetObjectCom = (ItemSystemComponent)((ItemSysInventory)targetStack.Parent).ParentWorldObject.GetComponent(typeof(ItemSystemComponent));
+                ItemSystemModule targetModule = targetObjectCom.curModule;
                 if (!(targetModule is IAccessConnection)) {
                     ModUtils.debug.PrintDebugLine("Inventory access without accessConnection");
                 }
@@ -489,7 +489,6 @@ namespace ItemSystem {
             //actually handles filter addition
             if (((ItemSysInventory)targetInventory).inventoryType == ItemSysInventory.ItemInventoryType.Filter) {
                 if (parentModule is ICustomFilter) {
-                    ((ItemSysInventory)targetInventory).ParentWorldObject.GetComponent<ItemSysFilterComponent>();
                     ((ICustomFilter)parentModule).addFilteredItem(item.Type);
                 }
                 // The move is cancelled for any filter slot, even when the module is not an
@@ -504,7 +503,6 @@ namespace ItemSystem {
             //actually handles filter removal
             if (((ItemSysInventory)sourceInventory).inventoryType == ItemSysInventory.ItemInventoryType.Filter) {
                 if (parentModule is ICustomFilter) {
-                    ((ItemSysInventory)sourceInventory).ParentWorldObject.GetComponent<ItemSysFilterComponent>();
                     ((ICustomFilter)parentModule).removeFilteredItem(item.Type);
                 }
                 return true;
@@ -560,11 +558,11 @@ namespace ItemSystem {
                     // __result = 3.
                     __result = remaining - ((IAccessConnection)parentModule).AddItems(new ItemStack(item, remaining, null), -1);
                 } else {
-                    Item retPair = null;
+                    Item uniqueItem = null;
                     // A negative remaining asks for removal, and the same rule applies with the
                     // sign flipped. For example, remaining = -10 and 6 removed gives __result =
                     // -4, the part still outstanding.
-                    __result = remaining + ((IAccessConnection)parentModule).RemoveItems(new ItemStack(item, -remaining, null), out retPair, -1);
+                    __result = remaining + ((IAccessConnection)parentModule).RemoveItems(new ItemStack(item, -remaining, null), out uniqueItem, -1);
                 }
                 return false;
             }
@@ -649,16 +647,16 @@ namespace ItemSystem {
                 }
                 //Need to get the target inventory and see how many items it could take
                 int actualStorable = ModUtils.inventoryUtils.getActualMaxAccept(target, itemType, actualMoveable, true);
-                Item retPair = null;
-                int targetQuantity = ((IAccessConnection)sourceModule).RemoveItems(itemType, out retPair, actualStorable);
+                Item uniqueItem = null;
+                int targetQuantity = ((IAccessConnection)sourceModule).RemoveItems(itemType, out uniqueItem, actualStorable);
                 if (targetQuantity != actualStorable) {
                     Log.WriteWarningLine(Localizer.DoStr("Consistency Error: requested value could not be removed from Inventory (MII2)! (Report if this happens too frequently) MoveDelta: " + (actualStorable - targetQuantity).ToString()));
                 }
                 //add item to the inventory
-                if (retPair == null) {
+                if (uniqueItem == null) {
                     target.AddItems(itemType.Type, targetQuantity);
                 } else {
-                    target.AddItem(retPair);
+                    target.AddItem(uniqueItem);
                 }
                 return false;
             } else if (target is ItemSysInventory) {

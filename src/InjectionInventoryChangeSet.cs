@@ -67,10 +67,10 @@ namespace ItemSystem
             // MoveItemsInternal is generic, so it is found by name and must match exactly one
             // member before being closed over int; more or fewer matches throw instead of patching
             // the wrong overload.
-            var q = typeof(InventoryChangeSet).GetMember("MoveItemsInternal", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-            if (q.Length != 1)
+            var moveItemsInternalMembers = typeof(InventoryChangeSet).GetMember("MoveItemsInternal", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+            if (moveItemsInternalMembers.Length != 1)
                 throw new Exception("Methods found for \"MoveItemsInternal\" are not 1");
-            var m = ((MethodInfo)q[0]).MakeGenericMethod(new Type[] {typeof(int)});
+            var MoveItemsInternalM = ((MethodInfo)moveItemsInternalMembers[0]).MakeGenericMethod(new Type[] {typeof(int)});
             MethodInfo MoveItemsInternalI = typeof(InjectionInventoryChangeSet).GetMethod("MoveItemsInternalInj", BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
             harmonyInstance.Patch(ApplyItemDeltaM, prefix: new HarmonyMethod(ApplyItemDeltaI));
@@ -88,13 +88,13 @@ namespace ItemSystem
         {
             PrintDebugLine("Apply item delta called on "+inventory+ " Details: ");
             PrintDebugLine("Moving type: " + itemType.Name + " of delta: " + delta);
-            var List = new List<Inventory>();
-            expandInventory(inventory, ref List, itemType);
+            var inventories = new List<Inventory>();
+            expandInventory(inventory, ref inventories, itemType);
             // A single plain inventory is left as it was; a collection or access inventory, or any
             // expansion to zero or several inventories, is rebuilt as a new collection.
-            if (List.Count != 1 || inventory is InventoryCollection || inventory is ItemSysInventory) 
+            if (inventories.Count != 1 || inventory is InventoryCollection || inventory is ItemSysInventory) 
             {
-                inventory = new InventoryCollection(List);
+                inventory = new InventoryCollection(inventories);
             }
             return true;
         }
@@ -106,11 +106,11 @@ namespace ItemSystem
         public static void InventoryChangeSetPreInj(out Inventory __state, ref Inventory inventory, User user = null)
         {
             __state = null;
-            var List = new List<Inventory>();
-            expandInventory(inventory, ref List);
-            List.Add(inventory);
+            var inventories = new List<Inventory>();
+            expandInventory(inventory, ref inventories);
+            inventories.Add(inventory);
             __state = inventory;
-            inventory = new InventoryCollection(List);
+            inventory = new InventoryCollection(inventories);
         }
 
         /// <summary>
@@ -118,20 +118,20 @@ namespace ItemSystem
         /// inventories of its connected storage, sorted for the given item type. An access
         /// inventory whose module is not an IAccessConnection adds nothing.
         /// </summary>
-        static void expandInventory(Inventory inventory, ref List<Inventory> res, Type ItemType = null)
+        static void expandInventory(Inventory inventory, ref List<Inventory> res, Type itemType = null)
         {
             switch(inventory)
             {
-                case InventoryCollection a: 
-                    foreach (var subInv in (IEnumerable<Inventory>)subInventoryGetter.GetValue(a)) {
-                        expandInventory(subInv, ref res, ItemType);
+                case InventoryCollection collectionInv: 
+                    foreach (var subInv in (IEnumerable<Inventory>)subInventoryGetter.GetValue(collectionInv)) {
+                        expandInventory(subInv, ref res, itemType);
                     }
                     return;
-                case ItemSysInventory a: 
-                    var module = a.ParentWorldObject.GetComponent<ItemSystemComponent>().curModule;
+                case ItemSysInventory accessInv: 
+                    var module = accessInv.ParentWorldObject.GetComponent<ItemSystemComponent>().curModule;
                     if (! (module is IAccessConnection accessMod)) 
                         return;
-                    foreach (var unit in accessMod.GetSortedConnectedStorage(ItemType))
+                    foreach (var unit in accessMod.GetSortedConnectedStorage(itemType))
                     {
                         res.Add(unit.Inventory);
                     }
@@ -163,9 +163,8 @@ namespace ItemSystem
         private static bool RemoveAsMuchAsPossibleInj(ref List<ValueTuple<Item, int>> __result, Inventory ___inventory, User ___user, Dictionary<ItemStack, ChangedStack> ___changedStacks, Stackable stackable, int requested)
         {
             var result = new List<ValueTuple<Item, int>>();
-            var numLeft = requested;
 
-            numLeft = removeStacksForItem(___inventory, numLeft, stackable, ___user, ___changedStacks, result);
+            removeStacksForItem(___inventory, requested, stackable, ___user, ___changedStacks, result);
 
             __result = result;
             
@@ -182,17 +181,15 @@ namespace ItemSystem
         /// </summary>
         static int removeStacksForItem(Inventory inventory, int numLeft, Stackable stackable, User user, Dictionary<ItemStack, ChangedStack> changedStacks, List<ValueTuple<Item, int>> result)
         {
-            int num2 = numLeft;
-
             switch (inventory)
             {
                 case InventoryCollection collectionInv:
 					var subInventories = (IEnumerable<Inventory>)subInventoryGetter.GetValue(collectionInv);
 					foreach (var subInv in subInventories) {
-                        num2 = removeStacksForItem(subInv, num2, stackable, user, changedStacks, result);
-                        if (num2 <= 0)
+                        numLeft = removeStacksForItem(subInv, numLeft, stackable, user, changedStacks, result);
+                        if (numLeft <= 0)
                         {
-                            return num2;
+                            return numLeft;
                         }
                     }
                     break;
@@ -205,9 +202,9 @@ namespace ItemSystem
 
                     foreach (var unit in ((IAccessConnection)module).GetSortedConnectedStorage(stackable))
                     {
-                        num2 = removeStacksForItem(unit.Inventory, num2, stackable, user, changedStacks, result);
-                        if (num2 <= 0) {
-                            return num2;
+                        numLeft = removeStacksForItem(unit.Inventory, numLeft, stackable, user, changedStacks, result);
+                        if (numLeft <= 0) {
+                            return numLeft;
                         }
                     }
                     break;
@@ -229,7 +226,7 @@ namespace ItemSystem
                         }
                         if (!(stackItem == null) && stackQuantity > 0 && stackable.Encompasses(stackItem))
                         {
-                            var quantity = Math.Min(num2, stackQuantity);
+                            var quantity = Math.Min(numLeft, stackQuantity);
                             // CanMoveItems may lower quantity through its ref argument, so only
                             // what it allows is removed. For example, with 5 requested and 8 in
                             // the stack, a limit of 3 takes 3 and leaves 2 to find elsewhere.
@@ -246,7 +243,7 @@ namespace ItemSystem
                                 foreach (var component in components)
                                     component.ApplyChange(stack.Item, -quantity);
                                 
-                                num2 -= quantity;
+                                numLeft -= quantity;
 
                                 // Linear search that merges quantities for the same item, so two
                                 // stacks of 3 and 4 give one entry of 7.
@@ -264,7 +261,7 @@ namespace ItemSystem
                     break;
                 }
 
-                return num2;
+                return numLeft;
             }
 
 		/// <summary>
