@@ -40,7 +40,7 @@ namespace ItemSystem
                 else return 0;
             }
             set {
-                ((connectorModule)base.Parent.GetComponent<ItemSystemComponent>().curModule).isWhitelist = value == 0 ? false : true;
+                ((connectorModule)base.Parent.GetComponent<ItemSystemComponent>().curModule).isWhitelist = value != 0;
             }
         }
     }

@@ -180,7 +180,7 @@ namespace ItemSystem
 					if (searchAmount > 0) {
 						// Requests only the shortfall, e.g. target 10, 4 present and 50 in the
 						// network gives 6.
-						searchAmount = Math.Min(searchAmount, (curFilter.Value-curAmount));
+						searchAmount = Math.Min(searchAmount, curFilter.Value-curAmount);
 						// Unique items are moved one per tick.
 						if (targetItemType.IsUnique) { searchAmount = 1; }
 						// Clamps the request to what the linked inventories can actually hold so
@@ -188,9 +188,9 @@ namespace ItemSystem
 						int maxAdd = targetInv.getActualMaxAccept(targetItemType, searchAmount, true);
 						Item resultingItem;
 						int removeAmount = systemCore.RemoveItems(targetItemType, out resultingItem, maxAdd);
-						if ((removeAmount) != maxAdd)
+						if (removeAmount != maxAdd)
 						{
-							Log.WriteWarningLine((Localizer.DoStr("Consistency Error: requested value could not be removed from Inventory (IEMT)! (Report if this happens too frequently) MoveDelta: " + (maxAdd-removeAmount).ToString())));
+							Log.WriteWarningLine(Localizer.DoStr("Consistency Error: requested value could not be removed from Inventory (IEMT)! (Report if this happens too frequently) MoveDelta: " + (maxAdd-removeAmount).ToString()));
 						}
 
 						// A null result means plain stackable items were removed and are recreated

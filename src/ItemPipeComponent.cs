@@ -51,7 +51,7 @@ namespace ItemSystem
         {
             get
             {
-                yield return (WireConnection) this.OutputPipe;
+                yield return this.OutputPipe;
             }
         }
 

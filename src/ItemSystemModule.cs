@@ -54,7 +54,7 @@ namespace ItemSystem
             foreach (IWireOutput block in parentWorldObject.GetComponent<ItemPipeUserComponent>().InputPipe.ConnectedOutputs)
             {
                 
-                var module = ((ItemSystemComponent) ((WorldObjectComponent)block.parentObject.GetComponent(typeof(ItemSystemComponent)))).curModule;
+                var module = ((ItemSystemComponent)block.parentObject.GetComponent(typeof(ItemSystemComponent))).curModule;
                 if (module is CoreModule coreModule)
                 {
 

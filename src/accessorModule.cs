@@ -35,7 +35,7 @@ namespace ItemSystem
         /// </summary>
         accessorModule() { }
 
-        //calls the instructor (abstract class).
+        //calls the base constructor (abstract class).
         public accessorModule(WorldObject parent) : base(parent) { }
 
         protected override void OnBlockUpdate()
@@ -123,10 +123,9 @@ namespace ItemSystem
             if (systemCore == null || !parentWorldObject.Operating)
             {
 
-                var test = parentWorldObject.GetComponent<ItemSysStorageAccessComponent>();
                 // The change is signalled with a null user so the view also updates when no core
                 // is connected.
-                test.Inventory.OnChanged.Invoke(null);
+                curStorage.Inventory.OnChanged.Invoke(null);
 
 
 
@@ -143,15 +142,15 @@ namespace ItemSystem
 
                 // Every empty stack takes the current item. This relies on the stack added just
                 // above being the only empty one.
-                foreach (ItemStack curLocalPointer in curStorage.Inventory.Stacks)
+                foreach (ItemStack curStack in curStorage.Inventory.Stacks)
                 {
 
-                    if (curLocalPointer.Empty())
+                    if (curStack.Empty())
                     {
                         ChangedStack curNewStack = new ChangedStack();
                         curNewStack.Item = curPair.Key;
                         curNewStack.Quantity = curPair.Value;
-                        curLocalPointer.Modify(curNewStack);
+                        curStack.Modify(curNewStack);
                     }
                 }
 

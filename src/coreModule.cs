@@ -87,7 +87,7 @@ namespace ItemSystem
 
 		public List<StorageComponent> getConnectedStorage(Type itemType = null)
 		{
-			List<StorageComponent> storageTypes = new List<StorageComponent>();
+			List<StorageComponent> storages = new List<StorageComponent>();
 			lock (systemAccessLock)
 			{
 				if (itemType == null)
@@ -95,7 +95,7 @@ namespace ItemSystem
 					// provide all components and don't bother to check 
 					foreach (KeyValuePair<StorageComponent, IStorageConnection> keyValue in getSortedConnectedStorage())
 					{
-						storageTypes.Add(keyValue.Key);
+						storages.Add(keyValue.Key);
 					}
 				}
 				else
@@ -105,31 +105,31 @@ namespace ItemSystem
 					{
 						if (keyValue.Value.itemFilterPassable(itemType))
 						{
-							storageTypes.Add(keyValue.Key);
+							storages.Add(keyValue.Key);
 						}
 					}
 				}
 			}
 
-			return storageTypes;
+			return storages;
 		}
 
 		public List<StorageComponent> getConnectedStorage(Stackable stackable)
 		{
 			// item != null!
-			List<StorageComponent> storageTypes = new List<StorageComponent>();
+			List<StorageComponent> storages = new List<StorageComponent>();
 			lock (systemAccessLock)
 			{
 				foreach (KeyValuePair<StorageComponent, IStorageConnection> keyValue in getSortedConnectedStorage())
 				{
 					if (keyValue.Value.itemFilterPassable(stackable))
 					{
-						storageTypes.Add(keyValue.Key);
+						storages.Add(keyValue.Key);
 					}
 				}
 			}
 
-			return storageTypes;
+			return storages;
 		}
 
 
@@ -373,14 +373,14 @@ namespace ItemSystem
 		/// <summary>
 		/// Fills each system's dummy inventory with the items it can reach. Storages shared between
 		/// systems are counted only once across them, with earlier systems in uniqueItemSystems
-		/// claiming first. Items already held in knowComponents are treated as claimed before any
+		/// claiming first. Items already held in knownComponents are treated as claimed before any
 		/// system.
 		/// </summary>
-		public void populateDummies(List<StorageComponent> knowComponents, List<KeyValuePair<CoreModule, DummyStorageComponentComponent>> uniqueItemSystems)
+		public void populateDummies(List<StorageComponent> knownComponents, List<KeyValuePair<CoreModule, DummyStorageComponentComponent>> uniqueItemSystems)
 		{
 			// count how many items have been filled in per storage
 			Dictionary<StorageComponent, Dictionary<Item, int>> knownContent = new Dictionary<StorageComponent, Dictionary<Item, int>>();
-			foreach (StorageComponent curComp in knowComponents)
+			foreach (StorageComponent curComp in knownComponents)
 			{
 				// also save actual quantity
 				Dictionary<Item, int> newEntry = new Dictionary<Item, int>();
@@ -457,13 +457,13 @@ namespace ItemSystem
 				}
 
 				// now finally fill in dummy inventory
-				ItemSysInventory _dummyInv = (ItemSysInventory)curSystem.Value.Inventory;
+				ItemSysInventory dummyInv = (ItemSysInventory)curSystem.Value.Inventory;
 
 				foreach (KeyValuePair<Item, int> curDummyItem in dummyContent)
 				{
 					// create empty stack
-					_dummyInv.AddInventory(1);
-					foreach (ItemStack curStack in _dummyInv.Stacks)
+					dummyInv.AddInventory(1);
+					foreach (ItemStack curStack in dummyInv.Stacks)
 					{
 						if (curStack.Empty())
 						{
@@ -513,8 +513,8 @@ namespace ItemSystem
 			{
 				// Every connected input is assumed to carry an ItemSystemComponent, and each found
 				// module is bound to this core.
-				ItemSystemComponent tmpPipeComponent = (ItemSystemComponent)cur.parentObject.GetComponent(typeof(ItemSystemComponent));
-				ItemSystemModule curModule = tmpPipeComponent.curModule;
+				ItemSystemComponent systemComponent = (ItemSystemComponent)cur.parentObject.GetComponent(typeof(ItemSystemComponent));
+				ItemSystemModule curModule = systemComponent.curModule;
 				curModule.systemCore = this;
 				connectedModules.Add(curModule);
 			}
@@ -528,8 +528,7 @@ namespace ItemSystem
 			// for all modules
 			foreach (ItemSystemModule curModule in connectedModules)
 			{
-				IStorageConnection storageModule;
-				if ((storageModule = curModule as IStorageConnection) != null)
+				if (curModule is IStorageConnection storageModule)
 				{
 					// get Storages from this module
 					foreach (StorageComponent curStorage in storageModule.GetStorage())

@@ -63,7 +63,7 @@ namespace ItemSystem
 
         public static void injectMethods(Harmony harmonyInstance)
         {
-            MethodInfo orig = (typeof(Eco.Simulation.WorldLayers.Pullers.TailingsPollutionPuller))
+            MethodInfo orig = typeof(Eco.Simulation.WorldLayers.Pullers.TailingsPollutionPuller)
                 .GetMethod("Apply", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static, null, new System.Type[] { typeof(WorldArea) }, null);
             MethodInfo inj = typeof(itemPollutionTracker).GetMethod("ApplyInj", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static);
 
@@ -155,11 +155,10 @@ namespace ItemSystem
                 float curTotal = 0;
                 // Any stack whose item implements IPollutingItem counts, so drives placed in any
                 // storage add pollution.
-                foreach (ItemStack curItem in curMachine.Inventory.NonEmptyStacks)
+                foreach (ItemStack curStack in curMachine.Inventory.NonEmptyStacks)
                 {
-                    if (curItem.Item is IPollutingItem)
+                    if (curStack.Item is IPollutingItem curPollutingItem)
                     {
-                        IPollutingItem curPollutingItem = (IPollutingItem)curItem.Item;
                         curTotal += curPollutingItem.getPollution();
                     }
                 }
@@ -170,7 +169,7 @@ namespace ItemSystem
                     Vector3i topGroundpos = Eco.World.World.GetTopGroundPos(parentObj.Position.XZi);
                     // Pollution halves for every 5 blocks below the top ground. At the surface it
                     // is 1, 10 blocks down it is 0.25, and 5 blocks above the ground it is 2.
-                    float multiplier = Eco.Shared.Mathf.Pow(0.5f, (float)(topGroundpos.y - parentObj.Position.Y) / 5f);
+                    float multiplier = Eco.Shared.Mathf.Pow(0.5f, (topGroundpos.y - parentObj.Position.Y) / 5f);
                     itemTotal += curTotal * multiplier;
                 }
             }
