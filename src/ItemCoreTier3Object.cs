@@ -53,12 +53,12 @@ namespace ItemSystem
         /// </summary>
         static ItemCoreTier3Object()
         {
-            var coreHandlerOccupancy = new List<BlockOccupancy>();
+            var coreOccupancy = new List<BlockOccupancy>();
             // The block above the base is a pipe slot named "ItemPipeCon"; Initialize looks up
             // this exact name, so both strings must match.
-            coreHandlerOccupancy.Add(new BlockOccupancy(new Vector3i(0, 1, 0), typeof(IPipeSlotBlock), new Quaternion(-0.7071071f, 2.634177e-07f, 2.634179e-07f, 0.7071065f), "ItemPipeCon"));
-            coreHandlerOccupancy.Add(new BlockOccupancy(new Vector3i(0, 0, 0)));
-            WorldObject.AddOccupancy(typeof(ItemCoreTier3Object), coreHandlerOccupancy);
+            coreOccupancy.Add(new BlockOccupancy(new Vector3i(0, 1, 0), typeof(IPipeSlotBlock), new Quaternion(-0.7071071f, 2.634177e-07f, 2.634179e-07f, 0.7071065f), "ItemPipeCon"));
+            coreOccupancy.Add(new BlockOccupancy(new Vector3i(0, 0, 0)));
+            WorldObject.AddOccupancy(typeof(ItemCoreTier3Object), coreOccupancy);
         }
 
         public virtual System.Type RepresentedItemType { get { return typeof(ItemCoreTier3Item); } }

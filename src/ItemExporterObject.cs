@@ -38,10 +38,10 @@ namespace ItemSystem
         /// </summary>
         static ItemExporterObject()
         {
-            var coreExporterOccupancy = new List<BlockOccupancy>();
+            var exporterOccupancy = new List<BlockOccupancy>();
             // The slot name must match the NamedOccupancyOffset lookup in Initialize.
-            coreExporterOccupancy.Add(new BlockOccupancy(new Vector3i(0, 0, 0), typeof(IPipeSlotBlock), new Quaternion(-0.7071071f, 2.634177e-07f, 2.634179e-07f, 0.7071065f), "ItemPipeCon"));
-            WorldObject.AddOccupancy(typeof(ItemExporterObject), coreExporterOccupancy);
+            exporterOccupancy.Add(new BlockOccupancy(new Vector3i(0, 0, 0), typeof(IPipeSlotBlock), new Quaternion(-0.7071071f, 2.634177e-07f, 2.634179e-07f, 0.7071065f), "ItemPipeCon"));
+            WorldObject.AddOccupancy(typeof(ItemExporterObject), exporterOccupancy);
         }
 
         protected override void Initialize()

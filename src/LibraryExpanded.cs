@@ -193,11 +193,11 @@ namespace ItemSystem
 
         private static void injectMethods(Harmony harmonyInstance)
         {
-            MethodInfo original1 = typeof(WorldObjectManager).GetMethod("Eco.Core.Plugins.Interfaces.IInitializablePlugin.Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static, null, new Type[]{typeof(TimedTask)}, null);
+            MethodInfo original = typeof(WorldObjectManager).GetMethod("Eco.Core.Plugins.Interfaces.IInitializablePlugin.Initialize", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static, null, new Type[]{typeof(TimedTask)}, null);
 
-            MethodInfo patch2 = typeof(tempHarmonyFix).GetMethod("InitializeInj", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+            MethodInfo patch = typeof(tempHarmonyFix).GetMethod("InitializeInj", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
 
-            harmonyInstance.Patch(original1, prefix: new HarmonyMethod(patch2));
+            harmonyInstance.Patch(original, prefix: new HarmonyMethod(patch));
         }
 
         static bool InitializeInj(ThreadSafeDictionary<Guid, WorldObject> ___objectsByID, TimedTask timer)
@@ -211,9 +211,9 @@ namespace ItemSystem
                 num++;
                 timer.LoadPercentage = (float)num / (float)total;
             }
-            foreach (KeyValuePair<Guid, WorldObject> keyValuePair2 in ___objectsByID)
+            foreach (KeyValuePair<Guid, WorldObject> keyValuePair in ___objectsByID)
             {
-                keyValuePair2.Value.FinishInitialize();
+                keyValuePair.Value.FinishInitialize();
                 num++;
                 timer.LoadPercentage = (float)num / (float)total;
             }

@@ -23,7 +23,7 @@ namespace utils
         }
 
 
-        public static int getMaxActualMaxAccept(Inventory inventory, Item item, int MaxQuantity, bool playerCheck = true){ 
+        public static int getActualMaxAccept(Inventory inventory, Item item, int MaxQuantity, bool playerCheck = true){ 
             // Player check checks if there is a specific slot to insert, if there is there never will be more
             if (playerCheck && inventory.Root is UserInventory uInventory) {
                 if (item.IsCarried){
@@ -123,10 +123,10 @@ namespace utils
                 return false;
             }
 
-            var teamplatePath = "./Configs/" + fileName + ".mod.template";
+            var templatePath = "./Configs/" + fileName + ".mod.template";
             var configPath = "./Configs/" + fileName + ".mod";
             
-            File.WriteAllText(teamplatePath, template.ToString());
+            File.WriteAllText(templatePath, template.ToString());
             if (!File.Exists(configPath))
             {
                 // With no config file on disk the template itself serves as the config; the config

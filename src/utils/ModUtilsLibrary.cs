@@ -22,7 +22,7 @@ namespace ModUtils
     {
         public static int getActualMaxAccept(this Inventory inventory, Item item, int maxQuantity, bool playerCheck = true)
         {
-            return utils.ModUtils.getMaxActualMaxAccept(inventory, item, maxQuantity, playerCheck);
+            return utils.ModUtils.getActualMaxAccept(inventory, item, maxQuantity, playerCheck);
         }
     }
 
