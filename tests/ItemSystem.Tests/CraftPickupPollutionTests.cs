@@ -13,7 +13,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J10-J12: crafting from the network, picking up system objects, drive pollution.</summary>
+    /// <summary>Crafting from the network, picking up system objects, drive pollution.</summary>
     public class CraftPickupPollutionTests : World
     {
         /// <summary>A core, an accessor and connectors with a chest each on one conduit.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J8 and J9: the exporter stocks what is linked to it; drives hold items in drive containers.</summary>
+    /// <summary>The exporter stocks what is linked to it; drives hold items in drive containers.</summary>
     public class ExportAndDriveTests : World
     {
         /// <summary>A core on a conduit with a connector whose chest holds what the network has.</summary>

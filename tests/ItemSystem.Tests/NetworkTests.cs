@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J4: conduits join the pipe slots; a core powers the devices on its conduit.</summary>
+    /// <summary>Conduits join the pipe slots; a core powers the devices on its conduit.</summary>
     public class NetworkTests : World
     {
         [Fact]

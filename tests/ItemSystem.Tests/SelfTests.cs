@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J13: the chat command runs the mod's own self-tests while the world ticks.</summary>
+    /// <summary>The chat command runs the mod's own self-tests while the world ticks.</summary>
     public class SelfTests : World
     {
         [Fact]

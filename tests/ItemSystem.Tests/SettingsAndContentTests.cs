@@ -13,7 +13,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J2 and J3: the settings file and what the mod adds to the game's content.</summary>
+    /// <summary>The settings file and what the mod adds to the game's content.</summary>
     public class SettingsAndContentTests : World
     {
         [Fact]

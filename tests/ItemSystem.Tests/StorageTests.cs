@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ItemSystem.Tests
 {
-    /// <summary>J5-J7: connectors join storage to the network; the player works it through an accessor.</summary>
+    /// <summary>Connectors join storage to the network; the player works it through an accessor.</summary>
     public class StorageTests : World
     {
         WorldObject accessor;
